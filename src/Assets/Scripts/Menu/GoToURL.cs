@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class GoToURL : MonoBehaviour
+{
+    public string URL;
+
+    public void Visit()
+    {
+        Application.OpenURL(URL);
+    }
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+using UnityEngine.UI;
+using Sirenix.OdinInspector;
+using DG.Tweening;
+
+
+public class LevelSelectorLossRef : MonoBehaviour
+{
+
+}

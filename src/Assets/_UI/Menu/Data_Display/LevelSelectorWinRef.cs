@@ -1,0 +1,9 @@
+using UnityEngine;
+using Sirenix.OdinInspector;
+
+
+
+public class LevelSelectorWinRef : MonoBehaviour
+{
+
+}
