@@ -38,6 +38,7 @@ public class TextualTutoSmall : MonoBehaviour
 
     void ButtonClick()
     {
+        GetTutoCount();
         _menuTextualTuto.ShowTuto(this);
     }
 

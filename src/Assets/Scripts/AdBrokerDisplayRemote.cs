@@ -74,7 +74,7 @@ public class AdBrokerDisplayRemote : AdBrokerDisplay
         foreach (var item in previousList)
         {
             if (item != string.Empty && !simpleBrokersList.Contains(item))
-                Directory.Delete(dir + item);
+                Directory.Delete(dir + item, true);
         }
     }
 
@@ -89,7 +89,7 @@ public class AdBrokerDisplayRemote : AdBrokerDisplay
         foreach (var item in previousList)
         {
             if (item != string.Empty && !complexBrokersList.Contains(item))
-                Directory.Delete(dir + item);
+                Directory.Delete(dir + item, true);
         }
     }
 

@@ -39,6 +39,7 @@ public class AdBrokerSimpleRemote : AdBroker
 
         Debug.Log(folderLink);
 
+        GetWebsite();
         GetBackgroundColor();
         GetButtonsColor();
         SetLogoLink();

@@ -71,6 +71,7 @@ public class LevelSelector : MonoBehaviour
         if (_isLock && unlock)
         {
             _isLock = false;
+            SaveLockState();
             DOTween.Kill(_lock);
             _lock.DOAnchorPosX(_lockPos.x, _animationDuration).SetUpdate(true).OnComplete(() =>
             {
@@ -80,6 +81,7 @@ public class LevelSelector : MonoBehaviour
         else if (!_isLock && !unlock)
         {
             _isLock = true;
+            SaveLockState();
             _lock.gameObject.SetActive(true);
             DOTween.Kill(_lock);
             _lock.DOAnchorPosX(_lockPos.y, _animationDuration).SetUpdate(true);
