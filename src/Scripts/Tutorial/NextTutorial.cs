@@ -1,0 +1,8 @@
+public enum NextTutorial
+{
+    Tap,
+    SwipeUp,
+    SwipeDown,
+    SwipeCount,
+    Money
+}
