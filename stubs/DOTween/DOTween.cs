@@ -204,7 +204,8 @@ namespace DG.Tweening
                 }
                 catch (Exception e)
                 {
-                    Console.Error.WriteLine(e);
+                    tween._active = false;
+                    Console.Error.WriteLine("DOTween: a tween was killed: " + e.Message);
                 }
             }
             _tweens.RemoveAll(t => !t._active);
