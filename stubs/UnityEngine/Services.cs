@@ -141,12 +141,12 @@ namespace UnityEngine
     public sealed class WWW : CustomYieldInstruction, IDisposable
     {
         static readonly HttpClient _http = new HttpClient();
-        volatile bool _done;
+        readonly Task _task;
         byte[] _bytes = new byte[0];
 
         public WWW(string url)
         {
-            Task.Run(async () =>
+            _task = Task.Run(async () =>
             {
                 try
                 {
@@ -157,13 +157,19 @@ namespace UnityEngine
                 catch (Exception)
                 {
                 }
-                _done = true;
             });
         }
 
-        public bool isDone => _done;
+        public bool isDone => _task.IsCompleted;
 
-        public override bool keepWaiting => !_done;
+        public override bool keepWaiting
+        {
+            get
+            {
+                _task.Wait();
+                return false;
+            }
+        }
 
         public byte[] bytes => _bytes;
 
