@@ -238,6 +238,9 @@ public static class Scenes
         Add<Image>(lockRect);
         var s = Add<LevelSelector>(rect);
         s.Level = data;
+        rect.gameObject.AddComponent<LevelSelectorBidTime>();
+        rect.gameObject.AddComponent<LevelSelectorWinRef>();
+        rect.gameObject.AddComponent<LevelSelectorLossRef>();
         s.actionName = Text(data.name, unlock);
         s.level = Text("LevelNumber", unlock, "Level");
         s.moneyTitle = Text("MoneyTitle", unlock, "UnlockAt").gameObject;

@@ -71,10 +71,6 @@ namespace UnityEngine
 
         public static float smoothDeltaTime { get; private set; }
 
-        public static float time => (float)_time;
-
-        public static float realtimeSinceStartup => (float)_real;
-
         public static float timeScale { get; set; } = 1;
 
         internal static int frameCount { get; private set; }
