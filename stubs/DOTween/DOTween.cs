@@ -222,9 +222,6 @@ namespace DG.Tweening
             }
         }
 
-        public static Tween To(DOGetter<float> getter, DOSetter<float> setter, float endValue, float duration) =>
-            ShortcutExtensions.Float(null, getter, setter, endValue, duration);
-
         public static Tween To(DOGetter<Vector3> getter, DOSetter<Vector3> setter, Vector3 endValue, float duration) =>
             ShortcutExtensions.Vector(null, () => getter(), v => setter(v), endValue, duration);
     }
