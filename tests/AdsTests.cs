@@ -38,12 +38,12 @@ public class AdsTests : Play
         Assert.Equal(2500, Manager.Money.Value);
         Assert.Null(Game.Find("Reward"));
         Assert.Contains("Analytics: EarnMoneyReward", Log.ToString());
-        Assert.Equal(DateTime.Now.Day, PlayerPrefs.GetInt("RewardAdDay"));
+        Assert.Equal((DateTime.Today - DateTime.MinValue).Days, PlayerPrefs.GetInt("RewardAdDay"));
 
         Restart();
         Assert.Null(Game.Find("Reward"));
         Game.Quit();
-        PlayerPrefs.SetInt("RewardAdDay", DateTime.Now.Day % 28 + 1);
+        PlayerPrefs.SetInt("RewardAdDay", (DateTime.Today.AddMonths(-1) - DateTime.MinValue).Days);
         Game.Start();
         Game.Wait(8);
         Assert.NotNull(Game.Find("Reward"));
@@ -120,10 +120,18 @@ public class AdsTests : Play
         Directory.CreateDirectory(Saved("Oldbroker"));
         File.WriteAllText(Saved("Oldbroker/Logo.png.png"), "");
         PlayerPrefs.SetString("simpleBrokersList", "Tradex,Oldbroker,Bullwise");
-        StartGame();
+        PlayerPrefs.SetString("complexBrokersList", "Oldcomplex");
+        PlayerPrefs.SetInt("TutorialComplete", 1);
+        string settings = Saved("RemoteSettings.txt");
+        File.WriteAllText(settings, File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "RemoteSettings.txt"))
+            .Replace("Brokers_Complex=", "Brokers_Complex=Newcomplex").Replace("file://./", "file://" + AppContext.BaseDirectory));
+        Game.Start();
+        RemoteSettings.Load(settings);
+        Game.Wait(8);
 
         Assert.False(Directory.Exists(Saved("Oldbroker")));
         Assert.Equal("Tradex,Bullwise", PlayerPrefs.GetString("simpleBrokersList"));
+        Assert.Equal("Newcomplex", PlayerPrefs.GetString("complexBrokersList"));
         var brokers = Game.Get<AdBrokerDisplay>("Brokers").brokers.OfType<AdBrokerSimpleRemote>().ToList();
         Assert.Equal(new[] { "Broker - Bullwise", "Broker - Tradex" }, brokers.Select(b => b.name).OrderBy(n => n));
         var tradex = brokers.Single(b => b.name == "Broker - Tradex");
@@ -133,6 +141,18 @@ public class AdsTests : Play
         Assert.Equal(background, tradex.logoBackground.color);
         Assert.Equal(buttons, tradex.buttonsColor);
         Assert.Equal(Saved("Tradex"), tradex.folderPath);
+
+        string edited = Saved("Edited");
+        Directory.CreateDirectory(edited);
+        File.WriteAllText(edited + "/Content_Localized.txt", "English,image_en.png;French,image_fr.png;");
+        var errors = new StringWriter();
+        var console = Console.Error;
+        Console.SetError(errors);
+        tradex.Setup("file://" + edited, tradex.folderPath);
+        Game.Step();
+        Console.SetError(console);
+        Assert.Empty(errors.ToString());
+        Assert.Equal("file://" + edited + "/image_fr.png", tradex.contents[1].remoteImage.url);
         for (int i = 0; i < 4 && !(ShownBroker() is AdBrokerSimpleRemote); i++)
         {
             PlayLevelAndReturn();
@@ -155,6 +175,12 @@ public class AdsTests : Play
         int before = Log.ToString().Length;
         Restart();
         Assert.Contains($"_filePath: {file}\nLoad file at {file}\n", Log.ToString().Substring(before));
+
+        var broken = new GameObject("BrokenImage", typeof(Image)).AddComponent<RemoteImage>();
+        broken.useRemote = false;
+        broken.url = "file://" + Saved("Missing");
+        Game.Step(2);
+        Assert.False(File.Exists(Saved("Missing.png")));
     }
 
     [Fact]

@@ -473,6 +473,11 @@ namespace UnityEngine
             Coroutine._all.FirstOrDefault(c => c._owner == this && c._root == routine)?.Stop();
         }
 
+        public void StopCoroutine(Coroutine routine)
+        {
+            routine.Stop();
+        }
+
         public void StopAllCoroutines()
         {
             foreach (Coroutine c in Coroutine._all.Where(c => c._owner == this).ToList())

@@ -154,13 +154,16 @@ namespace UnityEngine
                         ? File.ReadAllBytes(Uri.UnescapeDataString(url.Substring(7)))
                         : await _http.GetByteArrayAsync(url);
                 }
-                catch (Exception)
+                catch (Exception e)
                 {
+                    error = e.Message;
                 }
             });
         }
 
         public bool isDone => _task.IsCompleted;
+
+        public string error { get; private set; }
 
         public override bool keepWaiting
         {

@@ -208,6 +208,8 @@ namespace UnityEngine
 
         public static float Sign(float f) => f >= 0 ? 1 : -1;
 
+        public static float Min(float a, float b) => Math.Min(a, b);
+
         public static int CeilToInt(float f) => (int)Math.Ceiling(f);
 
         public static int RoundToInt(float f) => (int)Math.Round(f);

@@ -156,11 +156,14 @@ public class AdBrokerDisplay : MonoBehaviour
     protected virtual void ExpandAd()
     {
         // Send Analytics
-        var eventName = "BrokerRead";
-        var data = new Dictionary<string, object>();
-        data.Add("Title", _currentBroker.title.text);
-        data.Add("Website", _currentBroker.adWebsite);
-        Analytics.CustomEvent(eventName, data);
+        if (_currentBroker != null)
+        {
+            var eventName = "BrokerRead";
+            var data = new Dictionary<string, object>();
+            data.Add("Title", _currentBroker.title.text);
+            data.Add("Website", _currentBroker.adWebsite);
+            Analytics.CustomEvent(eventName, data);
+        }
 
         _minimized = false;
         _rect.DOSizeDelta(new Vector2(_rect.sizeDelta.x, expandHeight), animationDuration).SetEase(animationEase).SetUpdate(true);
@@ -195,6 +198,9 @@ public class AdBrokerDisplay : MonoBehaviour
 
     public virtual void ClickAd()
     {
+        if (_currentBroker == null)
+            return;
+
         Application.OpenURL(_currentBroker.adWebsite);
 
         // Send Analytics

@@ -88,7 +88,7 @@ public class AdBrokerDisplayRemote : AdBrokerDisplay
 
         foreach (var item in previousList)
         {
-            if (item != string.Empty && !complexBrokersList.Contains(item))
+            if (item != string.Empty && !complexBrokersList.Contains(item) && Directory.Exists(dir + item))
                 Directory.Delete(dir + item, true);
         }
     }

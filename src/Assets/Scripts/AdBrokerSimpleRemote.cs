@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Text.RegularExpressions;
 using Sirenix.OdinInspector;
@@ -39,42 +40,43 @@ public class AdBrokerSimpleRemote : AdBroker
 
         Debug.Log(folderLink);
 
-        GetWebsite();
-        GetBackgroundColor();
-        GetButtonsColor();
+        GameManager.Instance.StartCoroutine(GetWebsite());
+        GameManager.Instance.StartCoroutine(GetBackgroundColor());
+        GameManager.Instance.StartCoroutine(GetButtonsColor());
         SetLogoLink();
-        SetContentsLinks();
+        GameManager.Instance.StartCoroutine(SetContentsLinks());
     }
 
-    void GetWebsite()
+    IEnumerator GetWebsite()
     {
         var finalUrl = url + "/Website.txt";
         var www = new WWW(finalUrl);
-        while (!www.isDone)
-        {}
+        yield return www;
 
-        adWebsite = www.text;
+        if (string.IsNullOrEmpty(www.error))
+            adWebsite = www.text;
+        www.Dispose();
     }
 
-    void GetBackgroundColor()
+    IEnumerator GetBackgroundColor()
     {
         var finalUrl = url + "/Color_Background.txt";
         var www = new WWW(finalUrl);
-        while (!www.isDone)
-        {}
+        yield return www;
 
         ColorUtility.TryParseHtmlString(www.text, out logoBackgroundColor);
         logoBackground.color = logoBackgroundColor;
+        www.Dispose();
     }
 
-    void GetButtonsColor()
+    IEnumerator GetButtonsColor()
     {
         var finalUrl = url + "/Color_Buttons.txt";
         var www = new WWW(finalUrl);
-        while (!www.isDone)
-        {}
+        yield return www;
 
         ColorUtility.TryParseHtmlString(www.text, out buttonsColor);
+        www.Dispose();
     }
 
     void SetLogoLink()
@@ -86,21 +88,23 @@ public class AdBrokerSimpleRemote : AdBroker
         logoRemoteImage.gameObject.SetActive(true);
     }
 
-    void SetContentsLinks()
+    IEnumerator SetContentsLinks()
     {
         var finalUrl = url + "/Content_Localized.txt";
 
         var www = new WWW(finalUrl);
-        while (!www.isDone)
-        {}
+        yield return www;
 
         string text = Regex.Replace(www.text, @"\t|\n|\r", string.Empty);
+        www.Dispose();
         Debug.Log(text);
 
         string[] splittedText = text.Split(';');
         foreach (var line in splittedText)
         {
             var lang = line.Split(',');
+            if (lang.Length < 2)
+                continue;
             var language = lang[0];
             var content = lang[1];
 

@@ -125,11 +125,20 @@ public class RemoteImage : MonoBehaviour
         using (WWW www = new WWW(_url))
         {
             yield return www;
-            var bytes = www.texture.EncodeToPNG();
+            if (!string.IsNullOrEmpty(www.error))
+                yield break;
+
+            var texture = www.texture;
+            var bytes = texture.EncodeToPNG();
             File.WriteAllBytes(_filePath, bytes);
 
-            _image.sprite = Sprite.Create(www.texture, new Rect(0, 0, www.texture.width, www.texture.height), Vector2.zero);
+            _image.sprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), Vector2.zero);
         }
+    }
+
+    private void OnDestroy()
+    {
+        RemoteSettings.Updated -= Setup;
     }
 
     private bool NoInternetConnection()

@@ -47,7 +47,7 @@ public class AdsManager : MonoBehaviour
 
     private void CheckRewardAd() {
         if (!adButtonsEnabled) return;
-        if (!PlayerPrefs.HasKey("RewardAdDay") || PlayerPrefs.GetInt("RewardAdDay") != System.DateTime.Now.Day)
+        if (!PlayerPrefs.HasKey("RewardAdDay") || PlayerPrefs.GetInt("RewardAdDay") != (System.DateTime.Today - System.DateTime.MinValue).Days)
             rewardButton.SetActive(GameManager.Instance.Money.Value > 0);
         else
             rewardButton.SetActive(false);
@@ -78,7 +78,7 @@ public class AdsManager : MonoBehaviour
                 GameManager.Instance.menu.OnMainMenuLoadedVoid();
             };
             rewardButton.SetActive(false);
-            PlayerPrefs.SetInt("RewardAdDay", System.DateTime.Now.Day);
+            PlayerPrefs.SetInt("RewardAdDay", (System.DateTime.Today - System.DateTime.MinValue).Days);
         }
         StartCoroutine(FeedbackText(value, action));
     }
