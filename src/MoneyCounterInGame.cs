@@ -23,6 +23,7 @@ public class MoneyCounterInGame : MoneyCounter
     protected override void MoneyChange(float x)
     {
         text.text = x.ToString(GameManager.Instance.GameMoneyFormat, GameManager.Instance.GameCultureInfo);
+        transform.DOComplete();
         
         // Money earned / lost
         if (_previousValue < x)

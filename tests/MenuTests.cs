@@ -154,6 +154,11 @@ public class MenuTests : Play
         Game.Tap("Info");
         Game.Wait(1);
         Assert.NotNull(Game.Find("Continuations"));
+        var line = Game.Get<TextualTutoSmall>("Reversals").graphTransform.GetComponentInChildren<LineRenderer>();
+        var last = line.GetPosition(line.positionCount - 1);
+        var end = ((Pattern)Levels.Family("Reversals")[0]).Curve.keys.Last();
+        Assert.Equal(end.time, last.x, 3);
+        Assert.Equal(end.value, last.y, 3);
         Game.Tap("TutorialsBackground");
         Game.Wait(1);
 

@@ -68,6 +68,45 @@ public class PlayTests : Play
     }
 
     [Fact]
+    public void GesturesRepeatedWhileAStepsTextIsWrittenGoOnOneStepOnly()
+    {
+        StartGame(tutorialDone: false);
+        var tutorial = Find<GameplayTutorialManager>();
+        tutorial.textSpeed = 2;
+        Game.Tap("TutoButton");
+        Assert.Equal(1, tutorial.currentTuto);
+        Bid("up");
+        Bid("up");
+        Game.Tap("TutoButton");
+        Assert.Equal(2, tutorial.currentTuto);
+        Game.Tap("TutoButton");
+        Game.Wait(1);
+        Assert.Equal(2, tutorial.currentTuto);
+    }
+
+    [Fact]
+    public void ABidInALevelThatHidesPatternsShowsTheRunningPatternUntilTheBidEnds()
+    {
+        StartGame();
+        Game.Tap("Play Bull Run");
+        var data = Find<DataPlayer>();
+        for (int i = 0; i < 1800 && (data.ActivePattern == null || data.ActivePattern.IsFiller); i++)
+        {
+            Game.Step();
+        }
+        var drawer = Find<Drawer>();
+        var endPoint = drawer.EndPoints[0];
+        var color = endPoint.color;
+        Game.Swipe("up");
+        Game.Wait(1);
+        Assert.Equal(drawer.PatternColor, endPoint.color);
+        Assert.True(drawer.PatternName.gameObject.activeSelf);
+        Game.Wait(2);
+        Assert.Equal(color, endPoint.color);
+        Assert.False(drawer.PatternName.gameObject.activeSelf);
+    }
+
+    [Fact]
     public void LevelRunsTheCurveFromItsPatternsAndABidChangesTheShownMoneyByItsResult()
     {
         StartGame();
@@ -79,8 +118,11 @@ public class PlayTests : Play
         Game.Swipe("up");
         Game.Wait(2);
         string result = Game.Get<Text>("BidFeedback").text;
+        var bar = Find<BackgroundScoller>().transform.GetChild(2);
+        float barX = bar.position.x;
         Game.Wait(1.5f);
         Assert.True(line.positionCount > points);
+        Assert.Equal(barX - Manager.ActiveLevel.Speed * 10 * 1.5f, bar.position.x, 0.1);
         Assert.Equal(float.Parse(result.Replace("$", ""), NumberStyles.Any, CultureInfo.InvariantCulture), Manager.Money.Value, 0.5);
         Assert.Equal(Manager.Money.Value.ToString("$#,0", CultureInfo.InvariantCulture), Game.Get<Text>("GameMoney").text);
     }
@@ -164,8 +206,12 @@ public class PlayTests : Play
         StartGame();
         Game.Tap("Play First Steps");
         var played = new List<PatternBase>();
+        var started = new List<PatternBase>();
         Find<DataPlayer>().OnPatternEnd += played.Add;
+        Find<DataPlayer>().OnPatternStart += started.Add;
         Game.Wait(40);
+        Assert.Equal(played.Skip(1), started.Take(played.Count - 1));
+        Assert.Equal(played.Count, started.Count);
         Assert.True(played[0].IsFiller);
         Assert.All(played, p => Assert.Contains(p, Manager.ActiveLevel.Patterns));
         Assert.Contains(played, p => !p.IsFiller);

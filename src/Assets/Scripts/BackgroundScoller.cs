@@ -23,6 +23,7 @@ public class BackgroundScoller : MonoBehaviour
 	{
 		foreach (Transform bar in _bars)
 		{
+			bar.position += Vector3.left * _speed * Time.deltaTime;
 			if (bar.position.x < -65f)
 			{
 				bar.position += Vector3.right * 65f * 3f;

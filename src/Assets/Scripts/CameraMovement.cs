@@ -47,9 +47,9 @@ public class CameraMovement : MonoBehaviour
 			return;
 		
 		Vector3 pos = transform.position;
-		pos.y = Mathf.SmoothDamp(pos.y, point.y, ref _followSpeed, FollowTime);
 		if (followRelative)
-			pos.y += _initialPos;
+			point.y += _initialPos;
+		pos.y = Mathf.SmoothDamp(pos.y, point.y, ref _followSpeed, FollowTime);
 		transform.position = pos;
 	}
 

@@ -110,6 +110,9 @@ public class DataPlayer : MonoBehaviour
             else {
                 _forcePattern = false;
                 _activePattern = GetPattern();
+                if (_activePattern == null) {
+                    _activePattern = GetFiller();
+                }
                 _launchDelay = true;
             }
         } else {
@@ -133,10 +136,6 @@ public class DataPlayer : MonoBehaviour
         //Send datas
         for(int i = 0; i < length; i++) {
             _datasFlow.OnNext(array[i]);
-        }
-
-        if (OnPatternStart != null) {
-            OnPatternStart.Invoke(_activePattern);
         }
 
         if (_activePattern != null) {

@@ -64,7 +64,7 @@ public class Drawer : MonoBehaviour
         if (_onBidStart == null)
             _onBidStart = ()=> { DrawPattern(CurveData.ActivePattern); };
         if (_onBidEnd == null)
-            _onBidEnd = (bool obj) => { EndPointFeedback(false); };
+            _onBidEnd = (bool obj) => { EndPointFeedback(false, CurveData.ActivePattern); };
 
         CurveData.OnPatternStart -= DrawPattern;
         BidManager.OnBidStart -= _onBidStart;

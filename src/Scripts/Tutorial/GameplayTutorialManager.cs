@@ -22,6 +22,8 @@ public class GameplayTutorialManager : MonoBehaviour
     
     private bool _writingText;
     private bool _waitingReading;
+    private bool _waitingNextTuto;
+    private Coroutine _changeText;
 
     private BidManager _bidMannager;
     
@@ -93,10 +95,7 @@ public class GameplayTutorialManager : MonoBehaviour
         _bidMannager.OnBiding += Swipe;
         GameManager.Instance.Money.Subscribe(MoneyChange).AddTo(this);
         
-        LocalizationManager.Singleton.OnLangChange += () =>
-        {
-            UpdateTexts();
-        };
+        LocalizationManager.Singleton.OnLangChange += UpdateTexts;
 
         UpdateTexts();
 
@@ -205,7 +204,10 @@ public class GameplayTutorialManager : MonoBehaviour
     
     private IEnumerator NextTutoWaiting()
     {
+        if (_waitingNextTuto) yield break;
+        _waitingNextTuto = true;
         yield return new WaitWhile(() => _writingText || _waitingReading);
+        _waitingNextTuto = false;
             
         NextTuto();
     }
@@ -225,7 +227,7 @@ public class GameplayTutorialManager : MonoBehaviour
             tutoInfosList[currentTuto - 1].active = false;
         }
 
-        StartCoroutine(ChangeText());
+        _changeText = StartCoroutine(ChangeText());
         ChangePatterns();
         CallActions();
 
@@ -353,7 +355,7 @@ public class GameplayTutorialManager : MonoBehaviour
     
     private void PassText()
     {
-        StopCoroutine(ChangeText());
+        StopCoroutine(_changeText);
         DOTween.Kill(tutoText);
         _writingText = false;
         _waitingReading = false;
@@ -402,6 +404,9 @@ public class GameplayTutorialManager : MonoBehaviour
 
         if(_menuSettings)
             _menuSettings.ShowSettingsButton();
+
+        if(LocalizationManager.Singleton)
+            LocalizationManager.Singleton.OnLangChange -= UpdateTexts;
     }
 
     private void ResetMoney()

@@ -77,12 +77,13 @@ public class GraphRenderer : MonoBehaviour
 
     private void setLineRendererPoints() {
         float deltaLength = 1f / SamplingFrequency;
-        int pointsAmount = Mathf.CeilToInt(_graphLentgh / deltaLength);
+        int pointsAmount = Mathf.CeilToInt(_graphLentgh / deltaLength) + 1;
 
         _points = new Vector3[pointsAmount];
 
         for (int i = 0; i < pointsAmount; i++){
-            _points[i] = new Vector3(i *deltaLength, GraphData.Evaluate(i * deltaLength), 0);
+            float time = Mathf.Min(i * deltaLength, _graphLentgh);
+            _points[i] = new Vector3(time, GraphData.Evaluate(GraphData.keys[0].time + time), 0);
         }
 
         _lineRenderer.positionCount = pointsAmount;
