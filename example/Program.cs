@@ -30,13 +30,17 @@ public static class Program
                     Game.Back();
                     break;
                 case "choose":
-                    done = last > 0 && Game.Choose(rest.Substring(0, last), int.Parse(rest.Substring(last + 1)));
+                    done = last > 0 && int.TryParse(rest.Substring(last + 1), out int option) && Game.Choose(rest.Substring(0, last), option);
                     break;
                 case "type":
                     done = Game.Type(first < 0 ? rest : rest.Substring(0, first), first < 0 ? string.Empty : rest.Substring(first + 1));
                     break;
                 case "wait":
-                    Game.Wait(float.Parse(rest, CultureInfo.InvariantCulture));
+                    done = float.TryParse(rest, NumberStyles.Float, CultureInfo.InvariantCulture, out float seconds);
+                    if (done)
+                    {
+                        Game.Wait(seconds);
+                    }
                     break;
                 case "screen":
                     Console.Write(Game.Screen());
