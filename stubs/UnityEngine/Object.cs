@@ -468,11 +468,6 @@ namespace UnityEngine
             return gameObject.Live && gameObject.activeInHierarchy ? new Coroutine(this, routine) : null;
         }
 
-        public void StopCoroutine(IEnumerator routine)
-        {
-            Coroutine._all.FirstOrDefault(c => c._owner == this && c._root == routine)?.Stop();
-        }
-
         public void StopCoroutine(Coroutine routine)
         {
             routine.Stop();

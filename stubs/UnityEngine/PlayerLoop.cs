@@ -202,7 +202,6 @@ namespace UnityEngine
         internal static readonly List<Coroutine> _all = new List<Coroutine>();
         static int _endOfFrames;
         internal readonly MonoBehaviour _owner;
-        internal readonly IEnumerator _root;
         readonly Stack<IEnumerator> _stack = new Stack<IEnumerator>();
         object _wait;
         int _frame, _endOfFrame;
@@ -212,7 +211,6 @@ namespace UnityEngine
         internal Coroutine(MonoBehaviour owner, IEnumerator routine)
         {
             _owner = owner;
-            _root = routine;
             _stack.Push(routine);
             _all.Add(this);
             Advance();
